@@ -10,8 +10,8 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		KNmMadic madic = new KNmMadic();
-		IKNmMadic cliente = (IKNmMadic)madic;
-		IAppServer servidor = (IAppServer)madic;
+		IKNmMadic cliente = madic;
+		IAppServer servidor = madic;
 		cliente.Set_Appserver(args[0], args[1]);
 		object datos;
 		string error;
