@@ -54,13 +54,14 @@ namespace KNmMadicBD
 		#region IKNmMadicBD Members
 
 		/// <summary>
-		/// Stores both values for later reconnects and replaces the channel. The old channel is not
-		/// closed here.
+		/// Stores both values for later reconnects and replaces the channel, aborting the old one.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
+			if (com != null)
+				((IClientChannel)com).Abort();
 			com = new ServiceWrapper<IMadicService>(valueA, valueB).Channel;
 		}
 
@@ -70,8 +71,9 @@ namespace KNmMadicBD
 		#region IAppServer Members
 
 		/// <summary>
-		/// Only a CommunicationException or TimeoutException triggers one re-login and a single
-		/// retry. A failure during the retry is not caught and reaches the COM caller unwrapped.
+		/// Only a CommunicationException triggers one re-login and a single retry. A timeout is not
+		/// retried, as the server may already have applied the delta. A failure during the retry is
+		/// not caught and reaches the COM caller unwrapped.
 		/// </summary>
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
 		{
@@ -110,19 +112,9 @@ namespace KNmMadicBD
 					return local_reponse;
 				}
 			}
-			catch (TimeoutException)
+			catch (TimeoutException tmex)
 			{
-				this.InicializaServer();
-				object local_reponse = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-				if (local_reponse == null)
-				{
-					return DBNull.Value;
-				}
-				else
-				{
-					return local_reponse;
-				}
+				throw new COMException(tmex.GetType().FullName + Message);
 			}
 
 			catch (Exception ex)
@@ -554,14 +546,9 @@ namespace KNmMadicBD
 				pDataOUT = arrayOut;
 				return intR;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException tmex)
 			{
-				this.InicializaServer();
-				object[] pDataINa = (object[]) pDataIN;
-				object[] arrayOut;
-				int intR = com.EjecutarSQL(pDataINa, out arrayOut, out pStError);
-				pDataOUT = arrayOut;
-				return intR;
+				throw new COMException(tmex.GetType().FullName + "  " + Message);
 			}
 			catch (Exception ex)
 			{

@@ -76,6 +76,13 @@ namespace KNmMadicBD.Tests
 			Assert.Equal(DBNull.Value, servidor.AS_ApplyUpdates("Clientes", new object[] { 1, 2 }, 0, out errores, ref propietario));
 			Assert.Equal(0, errores);
 			Assert.Equal(new object[] { 1, 2 }, propietario);
+			// Mono reports the connection that the restart dropped as a timeout, which is not resent.
+			host.Abort();
+			host = Iniciar("secreto");
+			int llamadas = MadicServer.MadicServer.Llamadas.Count;
+			COMException ex = Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("Clientes", new object[] { 1, 2 }, 0, out errores, ref propietario));
+			Assert.StartsWith("System.TimeoutException", ex.Message);
+			Assert.Equal(llamadas, MadicServer.MadicServer.Llamadas.Count);
 		}
 
 		[Fact]
@@ -163,6 +170,13 @@ namespace KNmMadicBD.Tests
 			Assert.Equal(1, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
 			Assert.Equal(new object[] { "SELECT 1" }, salida);
 			Assert.Equal("", error);
+			// Mono reports the connection that the restart dropped as a timeout, which is not resent.
+			host.Abort();
+			host = Iniciar("secreto");
+			int llamadas = MadicServer.MadicServer.Llamadas.Count;
+			COMException ex = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "UPDATE" }, out salida, out error));
+			Assert.StartsWith("System.TimeoutException", ex.Message);
+			Assert.Equal(llamadas, MadicServer.MadicServer.Llamadas.Count);
 		}
 
 		[Fact]
@@ -208,17 +222,12 @@ namespace KNmMadicBD.Tests
 			Assert.Equal(new object[] { "Pedidos", "", "" }, servidor.AS_GetRecords("Pedidos", 1, out registros, 0, "", ref parametros, ref propietario));
 			Assert.Equal("ProgramLogin([ana, secreto])", MadicServer.MadicServer.Llamadas[MadicServer.MadicServer.Llamadas.Count - 2]);
 			host.Abort();
-			host = Iniciar("secreto");
-			object salida;
-			string error;
-			Assert.Equal(1, cliente.EjecutarSQL(new object[] { "SELECT 2" }, out salida, out error));
-			host.Abort();
 			host = Iniciar("otra");
 			COMException ex = Assert.Throws<COMException>(() => servidor.AS_GetRecords("Pedidos", 1, out registros, 0, "", ref parametros, ref propietario));
 			Assert.Equal("El servidor rechaza el ingreso del usuario ana", ex.Message);
 		}
 
-		// Under Mono only the first call after the server went away fails as a CommunicationException,
+		// Under Mono only the first call after the server went away fails as a TimeoutException,
 		// so each of these two cases takes its own test.
 		[Fact]
 		public void ServerGone_GenericThrowsTheIdleTimeoutText()
