@@ -185,18 +185,18 @@ namespace KNmMadicBD
 		/// </summary>
 		public object AS_DataRequest(string ProviderName, object Data)
 		{
-			object[] pDate;
+			object[] pData;
 			if (!(Data is System.DBNull))
-				pDate = (object[])Data;
+				pData = (object[])Data;
 			else
 			{
-				pDate = new object[1];
-				pDate[0] = "";
+				pData = new object[1];
+				pData[0] = "";
 			}
 
 			try
 			{
-				return com.AS_DataRequest(ProviderName, pDate);
+				return com.AS_DataRequest(ProviderName, pData);
 			}
 			catch (System.ServiceModel.FaultException fex)
 			{
@@ -205,7 +205,7 @@ namespace KNmMadicBD
 			catch (CommunicationException)
 			{
 				this.InicializaServer();
-				return com.AS_DataRequest(ProviderName, pDate);
+				return com.AS_DataRequest(ProviderName, pData);
 			}
 			catch (TimeoutException tmex)
 			{
