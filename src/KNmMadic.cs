@@ -32,8 +32,8 @@ namespace KNmMadicBD
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_puerto;
 		/// <summary>
 		/// Rebuilds the channel from the address values saved by Set_Appserver and logs in again
 		/// with the input saved by ProgramLogin. Set_Appserver and ProgramLogin must both have run
@@ -41,7 +41,7 @@ namespace KNmMadicBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			this.Set_Appserver(g_valueA, g_valueB);
+			this.Set_Appserver(g_servidor, g_puerto);
 			// ProgramLogin returns 0 on a communication or timeout failure, so a second dropped
 			// connection here does not throw. The caller's retry then runs on the new channel.
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -56,13 +56,13 @@ namespace KNmMadicBD
 		/// <summary>
 		/// Stores both values for later reconnects and replaces the channel, aborting the old one.
 		/// </summary>
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string servidor, string puerto)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_servidor = servidor;
+			g_puerto = puerto;
 			if (com != null)
 				((IClientChannel)com).Abort();
-			com = new ServiceWrapper<IMadicService>(valueA, valueB).Channel;
+			com = new ServiceWrapper<IMadicService>(servidor, puerto).Channel;
 		}
 
 		#endregion

@@ -9,15 +9,15 @@ namespace KactusDiscovery
 {
 	/// <summary>
 	/// Creates the session channel of contract T to the application server at
-	/// net.tcp://valueA:valueB/, valueA being the server's host name and valueB its port.
+	/// net.tcp://servidor:puerto/.
 	/// </summary>
 	public class ServiceWrapper<T>
 	{
 		public T Channel { get; private set; }
 
-		public ServiceWrapper(string valueA, string valueB)
+		public ServiceWrapper(string servidor, string puerto)
 		{
-			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/"));
 			KnownTypesSerializerBehavior.ApplyTo(factory.Endpoint);
 			Channel = factory.CreateChannel();
 		}
