@@ -332,9 +332,8 @@ namespace KNmMadicBD
 			try
 			{
 				g_data_in = p_data_in;
-				object[] p = (object[]) p_data_in;
 				object[] arrayOut;
-				int intR = com.ProgramLogin(p, out arrayOut, out p_txtError);
+				int intR = com.ProgramLogin((object[]) p_data_in, out arrayOut, out p_txtError);
 				p_data_out = arrayOut;
 				return intR;
 			}
@@ -449,9 +448,8 @@ namespace KNmMadicBD
 		{
 			try
 			{
-				object[] pArrProgramaa = (object[]) pArrPrograma;
 				object[] arrayOut;
-				com.BuscarPathProgramaArreglo(pArrProgramaa, pStParams, pStTipUsua, pStCodUsua, out arrayOut);
+				com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrayOut);
 				pDataOUT = arrayOut;
 			}
 			catch (System.ServiceModel.FaultException fex)
@@ -476,9 +474,7 @@ namespace KNmMadicBD
 		{
 			try
 			{
-				object[] pDataINa = (object[]) pDataIN;
-				int intR = com.GenerarRMT(pDataINa);
-				return intR;
+				return com.GenerarRMT((object[]) pDataIN);
 			}
 			catch (System.ServiceModel.FaultException fex)
 			{
@@ -502,8 +498,7 @@ namespace KNmMadicBD
 		{
 			try
 			{
-				object[] pDataINa = (object[]) pDataIN;
-				com.AsignaEmpresa(pDataINa);
+				com.AsignaEmpresa((object[]) pDataIN);
 			}
 			catch (System.ServiceModel.FaultException fex)
 			{
@@ -527,9 +522,8 @@ namespace KNmMadicBD
 		{
 			try
 			{
-				object[] pDataINa = (object[]) pDataIN;
 				object[] arrayOut;
-				int intR = com.EjecutarSQL(pDataINa, out arrayOut, out pStError);
+				int intR = com.EjecutarSQL((object[]) pDataIN, out arrayOut, out pStError);
 				pDataOUT = arrayOut;
 				return intR;
 			}
@@ -540,9 +534,8 @@ namespace KNmMadicBD
 			catch (CommunicationException)
 			{
 				this.InicializaServer();
-				object[] pDataINa = (object[]) pDataIN;
 				object[] arrayOut;
-				int intR = com.EjecutarSQL(pDataINa, out arrayOut, out pStError);
+				int intR = com.EjecutarSQL((object[]) pDataIN, out arrayOut, out pStError);
 				pDataOUT = arrayOut;
 				return intR;
 			}
